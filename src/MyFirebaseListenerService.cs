@@ -33,8 +33,8 @@ public class MyFirebaseListenerService : FirebaseMessagingService
         // below from running on nothing.
         if (MainActivity.AutologinUrl != string.Empty)
         {
-            var arr = System.Text.RegularExpressions.Regex.Split(MainActivity.AutologinUrl, ".com/");
-            var autoLoginUrl = arr[0] + ".com" + GetString(Resource.String.components_member_loginpage_request_authenticateTokenNotification);
+            var arr = System.Text.RegularExpressions.Regex.Split(MainActivity.AutologinUrl, ".example/");
+            var autoLoginUrl = arr[0] + ".example" + GetString(Resource.String.components_member_loginpage_request_authenticateTokenNotification);
             // Cleared so only the first notification after sign-in carries the link; later ones
             // open the activity with no extra.
             MainActivity.AutologinUrl = string.Empty;

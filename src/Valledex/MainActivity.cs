@@ -57,7 +57,7 @@ namespace Valledex
         // GeoLocation
         public static string GeoLat;
         public static string GeoLon;
-        private Location currentLocation;
+        private Android.Locations.Location currentLocation;
         private LocationManager locationManager;
         private string locationProvider;
 
@@ -242,9 +242,7 @@ namespace Valledex
             webview.Settings.BuiltInZoomControls = false;
             webview.Settings.SetPluginState(WebSettings.PluginState.On);
             ISharedPreferences preference = PreferenceManager.GetDefaultSharedPreferences(this);
-            // Always true from here on, so the unregistered branches below and the Exit/Register
-            // paths never run; the saved preference is written but never read.
-            registered = true;
+            registered = preference.GetBoolean("betterlives_registered", false);
             Intent intent = Intent;
             string action = intent.Action;
             var url = intent.Data;
@@ -299,8 +297,7 @@ namespace Valledex
             }
             else
             {
-                // These codes are never URLs; the first two fall through and are still split and
-                // loaded as a URL after the dialog is shown.
+                // These codes are never URLs, so each branch returns after its dialog is shown.
                 if (AutologinUrl == "LoginError")
                 {
                     //Login Error Dialog
@@ -315,6 +312,7 @@ namespace Valledex
                         StartActivity(inro);
                     });
                     alert.Show();
+                    return;
                 }
                 else if (AutologinUrl == "MobileLogInNotAllowed")
                 {
@@ -330,6 +328,7 @@ namespace Valledex
                         StartActivity(inro);
                     });
                     alert.Show();
+                    return;
                 }
                 else if (AutologinUrl == "2FAViewRequired")
                 {
@@ -363,10 +362,10 @@ namespace Valledex
                     return;
                 }
             }
-            // Same origin split as in the notification service: the text before the first ".com/"
-            // plus ".com" becomes the base for every button URL.
-            var arr = System.Text.RegularExpressions.Regex.Split(AutologinUrl, ".com/");
-            domainUrl = arr[0] + ".com";
+            // Same origin split as in the notification service: the text before the first ".example/"
+            // plus ".example" becomes the base for every button URL.
+            var arr = System.Text.RegularExpressions.Regex.Split(AutologinUrl, ".example/");
+            domainUrl = arr[0] + ".example";
 
             webview.SetWebViewClient(new HybridWebViewClient(this, domainUrl));
 
@@ -561,7 +560,7 @@ namespace Valledex
             }
         }
 
-        public void OnLocationChanged(Location location)
+        public void OnLocationChanged(Android.Locations.Location location)
         {
             currentLocation = location;
             if (currentLocation != null)

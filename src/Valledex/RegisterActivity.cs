@@ -22,7 +22,7 @@ namespace Valledex
         public override void OnBackPressed()
         {
         }
-        protected string registrationUrl = "https://www##.wellness-portal.example/accounts/{code}/register?device=1";
+        protected string registrationUrl = "https://www##.syrotro.example/accounts/{code}/register?device=1";
         protected override void OnCreate(Bundle savedInstanceState)
         {
             base.OnCreate(savedInstanceState);
