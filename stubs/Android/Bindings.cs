@@ -34,27 +34,14 @@ namespace AndroidX.Core.App
             public Builder SetSound(Android.Net.Uri sound) => this;
             public Builder SetNumber(int number) => this;
 
-            public Builder SetContentTitle(string title)
-            {
-                notification.Title = title;
-                return this;
-            }
+            public Builder SetContentTitle(string title) => Set(() => notification.Title = title);
+            public Builder SetContentText(string text) => Set(() => notification.Text = text);
+            public Builder SetAutoCancel(bool autoCancel) => Set(() => notification.AutoCancel = autoCancel);
+            public Builder SetContentIntent(PendingIntent intent) => Set(() => notification.ContentIntent = intent);
 
-            public Builder SetContentText(string text)
+            Builder Set(System.Action set)
             {
-                notification.Text = text;
-                return this;
-            }
-
-            public Builder SetAutoCancel(bool autoCancel)
-            {
-                notification.AutoCancel = autoCancel;
-                return this;
-            }
-
-            public Builder SetContentIntent(PendingIntent intent)
-            {
-                notification.ContentIntent = intent;
+                set();
                 return this;
             }
 
