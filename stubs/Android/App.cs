@@ -155,14 +155,7 @@ namespace Android.App
 
         public void CreateNotificationChannel(NotificationChannel channel) => Device.Current.Channels[channel.Id] = channel.Name;
 
-        public void Notify(int id, Notification notification)
-        {
-            // From Android 13 on, a refused POST_NOTIFICATIONS keeps notifications off the screen.
-            if (Device.Current.Sdk < 33 || !Device.Current.Denied.Contains(Manifest.Permission.PostNotifications))
-            {
-                Device.Current.Notifications[id] = notification;
-            }
-        }
+        public void Notify(int id, Notification notification) => Device.Current.Notifications[id] = notification;
     }
 
     [Flags]

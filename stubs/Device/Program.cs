@@ -8,8 +8,12 @@ Console.WriteLine(device.Start());
 string line;
 while ((line = Console.ReadLine()?.Trim()) != null && line != "quit")
 {
-    if (line != "")
+    try
     {
-        Console.WriteLine(device.Run(line));
+        Console.WriteLine(line == "" ? "" : device.Run(line));
+    }
+    catch (Exception ex)
+    {
+        Console.WriteLine("error " + ex.Message);
     }
 }
