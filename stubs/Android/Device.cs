@@ -146,9 +146,7 @@ namespace StandIn
                     break;
                 case "resume":
                     home = false;
-                    Top.OnRestart();
-                    Top.OnStart();
-                    Top.OnResume();
+                    Return(Top);
                     break;
                 case "open": Launch(new Intent(Intent.ActionView, Android.Net.Uri.Parse(arg)), null, -1); break;
                 case "link": Page.Navigate(arg); break;
@@ -234,12 +232,10 @@ namespace StandIn
         // An activity that leaves the screen is paused and stopped; a NoHistory one is finished.
         void Hide(Activity activity)
         {
-            activity.OnPause();
-            activity.OnStop();
+            Leave(activity);
             if (activity.GetType().GetCustomAttribute<ActivityAttribute>()?.NoHistory == true)
             {
-                stack.Remove(activity);
-                activity.OnDestroy();
+                Destroy(activity);
             }
         }
 
@@ -252,17 +248,32 @@ namespace StandIn
             bool shown = activity == Top && !home;
             if (shown)
             {
-                activity.OnPause();
-                activity.OnStop();
+                Leave(activity);
             }
-            stack.Remove(activity);
-            activity.OnDestroy();
+            Destroy(activity);
             if (shown && Top != null)
             {
-                Top.OnRestart();
-                Top.OnStart();
-                Top.OnResume();
+                Return(Top);
             }
+        }
+
+        static void Leave(Activity activity)
+        {
+            activity.OnPause();
+            activity.OnStop();
+        }
+
+        static void Return(Activity activity)
+        {
+            activity.OnRestart();
+            activity.OnStart();
+            activity.OnResume();
+        }
+
+        void Destroy(Activity activity)
+        {
+            stack.Remove(activity);
+            activity.OnDestroy();
         }
 
         internal List<View> Inflate(Context context, int layout)
