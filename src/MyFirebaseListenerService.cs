@@ -40,16 +40,17 @@ public class MyFirebaseListenerService : FirebaseMessagingService
             MainActivity.AutologinUrl = string.Empty;
             intent.PutExtra("autoLoginUrl", autoLoginUrl);
         }
-        // OneShot lets the tap fire once; request code 0 means each new notification's intent
-        // takes the place of the last one.
+        // OneShot lets the tap fire once; request code 0 with UpdateCurrent means each new
+        // notification's intent, extras included, takes the place of the last one.
         var pendingIntent = PendingIntent.GetActivity(this, 0,
-            intent, PendingIntentFlags.OneShot | PendingIntentFlags.Immutable);
+            intent, PendingIntentFlags.OneShot | PendingIntentFlags.UpdateCurrent | PendingIntentFlags.Immutable);
 
         // Set the Notification Sound
         var defaultSoundUri = RingtoneManager.GetDefaultUri(RingtoneType.Notification);
 
-        // Building the notification
-        var notificationBuilder = new NotificationCompat.Builder(this)
+        // Building the notification, on the channel that MainActivity creates (Android 8 and later
+        // drop a notification without one)
+        var notificationBuilder = new NotificationCompat.Builder(this, MainActivity.CHANNEL_ID)
             .SetSmallIcon(Resource.Drawable.notifyicon)
             .SetContentTitle(title)
             .SetContentText(body)

@@ -27,6 +27,8 @@ namespace Valledex
 		Context mContext;
 
 		private bool hasRequestedLocPermission;
+		private string geolocationOrigin;
+		private GeolocationPermissions.ICallback geolocationCallback;
 		Action<IValueCallback, Java.Lang.String, Java.Lang.String> callback;
 
 		public FileChooserWebChromeClient(Action<IValueCallback, Java.Lang.String, Java.Lang.String> callback, Context context)
@@ -76,6 +78,9 @@ namespace Valledex
 					);
 
 					hasRequestedLocPermission = true;
+					// Answered in OnLocationPermissionResult once the user has chosen.
+					geolocationOrigin = origin;
+					geolocationCallback = callback;
 				}
 				else
 				{
@@ -86,6 +91,12 @@ namespace Valledex
 			{
 				callback.Invoke(origin, true, false);
 			}
+		}
+
+		public void OnLocationPermissionResult(bool granted)
+		{
+			geolocationCallback?.Invoke(geolocationOrigin, granted, false);
+			geolocationCallback = null;
 		}
 	}
 }

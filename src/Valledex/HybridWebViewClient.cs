@@ -147,11 +147,11 @@ namespace Valledex
 				if (MainActivity.trackUrl != "")
 				{
 					webView.LoadUrl(MainActivity.trackUrl);
+					MainActivity.trackUrl = "";
 				}
 				else
 				{
 					webView.GoBack();
-					MainActivity.trackUrl = "";
 				}
 
 				return false;
@@ -199,8 +199,15 @@ namespace Valledex
 				// Handle anything else as an Android link (above should catch anything that's http or https)
 				Android.Net.Uri uri = Android.Net.Uri.Parse(url);
 				Intent myIntent = new Intent(Intent.ActionView, uri);
-				context.StartActivity(myIntent);
-				return false; // Can't handle it
+				try
+				{
+					context.StartActivity(myIntent);
+				}
+				catch (ActivityNotFoundException)
+				{
+					// No app takes this link; the page stays where it was.
+				}
+				return true; // The WebView can't load it
 			}
 			return true;
 		}

@@ -48,6 +48,7 @@ namespace Valledex
         private static int FILECHOOSER_RESULTCODE = 1;
         private bool registered;
         public IValueCallback mUploadMessage;
+        private FileChooserWebChromeClient fcwcc;
         public static string AutologinUrl = string.Empty;
         public static string ErrMsgTitleLogin= string.Empty;
         public static string ErrMsgLogin = string.Empty;
@@ -128,9 +129,10 @@ namespace Valledex
             {
                 try
                 {
-                    // Can throw when no provider matched and locationProvider is empty, or when
-                    // OnCreate returned early and left things unset; the catch keeps resume from
-                    // crashing.
+                    // The providers are listed again, as those allowed before the permission was
+                    // granted may be none. Can throw when no provider matched and locationProvider
+                    // is empty; the catch keeps resume from crashing.
+                    InitializeLocationManager();
                     locationManager.RequestLocationUpdates(locationProvider, 0, 0, this);
                 }
                 catch (System.Exception ex)
@@ -371,7 +373,7 @@ namespace Valledex
 
             // Only one upload is tracked at a time; the callback is kept until OnActivityResult
             // hands it the chosen image.
-            FileChooserWebChromeClient fcwcc = new FileChooserWebChromeClient((uploadMsg, acceptType, capture) =>
+            fcwcc = new FileChooserWebChromeClient((uploadMsg, acceptType, capture) =>
             {
                 mUploadMessage = uploadMsg;
                 Intent stimageIntent = new Intent(Android.Content.Intent.ActionGetContent);
@@ -469,8 +471,8 @@ namespace Valledex
             return host.EndsWith(".syrotro.example") || host == "portal.partnerhealth.example";
         }
 
-        // Runs without being awaited; its result string is shown as is, so an empty count from a
-        // failed request still makes the badge visible.
+        // Runs without being awaited, so the counts may arrive after OnCreate has greyed out the bar;
+        // a greyed-out bar keeps its badges hidden, as does an empty count from a failed request.
         private async System.Threading.Tasks.Task loadUnreadMessageCtnAsync()
         {
             TextView badgeNotification = FindViewById<TextView>(Resource.Id.badgeNotification);
@@ -478,29 +480,30 @@ namespace Valledex
 
             //get unread message ctn
             var unreadMsgRequset = await GetNotificationSummary(AccessToken, LoginActivity.endpoint_notification);
+            bool barEnabled = FindViewById<Button>(Resource.Id.homeImageView).Enabled;
             badgeNotification.Text = unreadMsgRequset.Item1;
-            if (badgeNotification.Text != "0") { badgeNotification.Visibility = Android.Views.ViewStates.Visible; }
+            if (barEnabled && badgeNotification.Text != "0" && badgeNotification.Text != "") { badgeNotification.Visibility = Android.Views.ViewStates.Visible; }
             else { badgeNotification.Visibility = Android.Views.ViewStates.Gone; }
 
             badgeMessage.Text = unreadMsgRequset.Item2;
-            if (badgeMessage.Text != "0") { badgeMessage.Visibility = Android.Views.ViewStates.Visible; }
+            if (barEnabled && badgeMessage.Text != "0" && badgeMessage.Text != "") { badgeMessage.Visibility = Android.Views.ViewStates.Visible; }
             else { badgeMessage.Visibility = Android.Views.ViewStates.Gone; }
         }
 
-        // Blocks on .Result inside an async method, so the calling thread waits for the network; a
-        // missing count key throws KeyNotFoundException.
+        // Awaits the network, so the UI thread stays free meanwhile; a missing count key throws
+        // KeyNotFoundException.
         public static async System.Threading.Tasks.Task<System.Tuple<string, string>> GetNotificationSummary(string token, string url)
         {
-            var client = new System.Net.Http.HttpClient();
+            using var client = new System.Net.Http.HttpClient();
             client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", token);
-            var request = new System.Net.Http.HttpRequestMessage(System.Net.Http.HttpMethod.Get, url);            
+            using var request = new System.Net.Http.HttpRequestMessage(System.Net.Http.HttpMethod.Get, url);            
             var content = new System.Net.Http.StringContent("", System.Text.Encoding.UTF8, "application/json");
             request.Content = content;
-            var response = client.SendAsync(request).Result;
+            using var response = await client.SendAsync(request);
             // Only status 200 is parsed; any other status gives two empty strings.
             if (response.StatusCode.ToString() == "OK")
             {
-                IDictionary<string, string> result = JsonConvert.DeserializeObject<IDictionary<string, string>>(response.Content.ReadAsStringAsync().Result);
+                IDictionary<string, string> result = JsonConvert.DeserializeObject<IDictionary<string, string>>(await response.Content.ReadAsStringAsync());
                 string newNotificationCount = result["newNotificationsCount"];
                 string unReadMessagesCount = result["newMessagesCount"];
                 return new Tuple<string, string>(result["newNotificationsCount"], result["newMessagesCount"]);
@@ -557,6 +560,17 @@ namespace Valledex
                 mUploadMessage.OnReceiveValue(WebChromeClient.FileChooserParams.ParseResult(Convert.ToInt32(resultCode), intent));
                 // Cleared so a late or repeated result cannot reach a callback already used.
                 mUploadMessage = null;
+            }
+        }
+
+        public override void OnRequestPermissionsResult(int requestCode, string[] permissions, [GeneratedEnum] Permission[] grantResults)
+        {
+            base.OnRequestPermissionsResult(requestCode, permissions, grantResults);
+            // A page that asked for the location before fine location was granted gets its answer now.
+            int fineLocation = Array.IndexOf(permissions, Manifest.Permission.AccessFineLocation);
+            if (fineLocation >= 0 && fcwcc != null)
+            {
+                fcwcc.OnLocationPermissionResult(grantResults[fineLocation] == Permission.Granted);
             }
         }
 

@@ -75,7 +75,8 @@ namespace Valledex
                         // Lower-casing lets "Prod" or "PROD" also pick the bare host.
                         string link = (targetServer.ToLower() == "prod") ? registrationUrl.Replace("##", "") : registrationUrl.Replace("##", targetServer);
                         Toast.MakeText(this, "Loading...", ToastLength.Short).Show();
-                        GotoWebView(link.Replace("{code}", gCode.Text));
+                        // Trimmed and escaped, so the code stays one path segment of the URL.
+                        GotoWebView(link.Replace("{code}", Uri.EscapeDataString(gCode.Text.Trim())));
                     };
 
                 btnDriverLogin.Click += (object sender, EventArgs e) =>

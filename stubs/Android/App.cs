@@ -81,6 +81,7 @@ namespace Android.App
         protected internal virtual void OnStop() { }
         protected internal virtual void OnDestroy() { }
         protected internal virtual void OnActivityResult(int requestCode, Result resultCode, Intent data) { }
+        public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, Permission[] grantResults) { }
 
         public virtual void OnBackPressed() => Finish();
 
@@ -90,7 +91,11 @@ namespace Android.App
 
         public T FindViewById<T>(int id) where T : View => (T)Views.FirstOrDefault(v => v.Id == id);
 
-        public void StartActivityForResult(Intent intent, int requestCode) => Device.Current.Post(() => Device.Current.Launch(intent, this, requestCode));
+        public void StartActivityForResult(Intent intent, int requestCode)
+        {
+            Device.Current.Resolve(intent);
+            Device.Current.Post(() => Device.Current.Launch(intent, this, requestCode));
+        }
     }
 
     public class Service : Context
@@ -144,7 +149,7 @@ namespace Android.App
 
     public class Notification
     {
-        internal string Title, Text;
+        internal string Title, Text, ChannelId;
         internal bool AutoCancel;
         internal PendingIntent ContentIntent;
     }
@@ -155,13 +160,23 @@ namespace Android.App
 
         public void CreateNotificationChannel(NotificationChannel channel) => Device.Current.Channels[channel.Id] = channel.Name;
 
-        public void Notify(int id, Notification notification) => Device.Current.Notifications[id] = notification;
+        // From Android 8 on, a notification is posted only to a channel that the app has created.
+        public void Notify(int id, Notification notification)
+        {
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.O && !Device.Current.Channels.ContainsKey(notification.ChannelId ?? ""))
+            {
+                Device.Current.Show($"log E NotificationService No Channel found for channelId={notification.ChannelId}");
+                return;
+            }
+            Device.Current.Notifications[id] = notification;
+        }
     }
 
     [Flags]
     public enum PendingIntentFlags
     {
         OneShot = 1073741824,
+        UpdateCurrent = 134217728,
         Immutable = 67108864,
     }
 
@@ -248,7 +263,11 @@ namespace Android.Content
         public Permission CheckSelfPermission(string permission) =>
             Device.Current.Denied.Contains(permission) ? Permission.Denied : Permission.Granted;
 
-        public void StartActivity(Intent intent) => Device.Current.Post(() => Device.Current.Launch(intent, null, -1));
+        public void StartActivity(Intent intent)
+        {
+            Device.Current.Resolve(intent);
+            Device.Current.Post(() => Device.Current.Launch(intent, null, -1));
+        }
     }
 
     [Flags]

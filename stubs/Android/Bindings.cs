@@ -13,12 +13,14 @@ namespace AndroidX.Core.App
 {
     public static class ActivityCompat
     {
+        // The user's answer comes back on the UI thread; a denied permission stays denied.
         public static void RequestPermissions(Activity activity, string[] permissions, int requestCode)
         {
             foreach (string permission in permissions)
             {
                 Device.Current.Show("asks " + permission);
             }
+            Device.Current.Post(() => activity.OnRequestPermissionsResult(requestCode, permissions, System.Array.ConvertAll(permissions, activity.CheckSelfPermission)));
         }
     }
 
@@ -28,7 +30,7 @@ namespace AndroidX.Core.App
         {
             readonly Notification notification = new Notification();
 
-            public Builder(Context context) { }
+            public Builder(Context context, string channelId) => notification.ChannelId = channelId;
 
             public Builder SetSmallIcon(int icon) => this;
             public Builder SetSound(Android.Net.Uri sound) => this;

@@ -1,10 +1,13 @@
 // The stand-in device: it boots the app, keeps the activity stack, the screen and what the platform
 // stores (preferences, secure storage, keys, cookies, notifications), and runs the device commands of
 // DESIGN.md. Everything runs on one UI thread (the caller's, while Start or Run lasts), whose
-// SynchronizationContext brings awaited work back to it; the screen is printed once posted work is done.
+// SynchronizationContext brings awaited work back to it; the screen is printed once posted work is done
+// and the app's network requests are answered. An answer is held back until the UI thread ends the work
+// it is doing; if that takes Android's 5 seconds, the UI thread is blocked waiting for it and shows "anr".
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Diagnostics.Tracing;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -47,7 +50,9 @@ namespace StandIn
         readonly List<string> events = new List<string>();
         readonly BlockingCollection<Action> queue = new BlockingCollection<Action>();
         readonly UiContext ui;
-        int operations;
+        int operations, requests, finished;
+        bool answered, working;
+        Thread uiThread;
         bool home;
         (Activity Activity, int RequestCode) chooser;
 
@@ -99,10 +104,16 @@ namespace StandIn
             SynchronizationContext.SetSynchronizationContext(ui);
             try
             {
+                uiThread = Thread.CurrentThread;
                 Post(action);
-                while (queue.TryTake(out Action work, operations > 0 ? 30000 : 0))
+                // Right after an answer, its awaited continuation is still on its way to the queue.
+                while (queue.TryTake(out Action work, operations > 0 || requests > 0 ? 30000 : answered ? 1000 : 0))
                 {
+                    answered = false;
+                    working = true;
                     work();
+                    working = false;
+                    Interlocked.Increment(ref finished);
                 }
             }
             finally
@@ -198,12 +209,23 @@ namespace StandIn
             }
         }
 
-        /// <summary>Starts the activity that the intent names or whose IntentFilter matches it; any other
-        /// intent goes to another app.</summary>
-        internal void Launch(Intent intent, Activity from, int requestCode)
+        /// <summary>The activity that the intent names or whose IntentFilter matches it, or null when another
+        /// app takes it: a browser, the dialer, mail or the chooser. No app takes any other intent.</summary>
+        internal Type Resolve(Intent intent)
         {
             Type type = intent.Component ?? app.GetTypes().FirstOrDefault(t => t.IsSubclassOf(typeof(Activity))
                 && t.GetCustomAttributes<IntentFilterAttribute>().Any(f => Matches(f, intent)));
+            if (type == null && intent.Target == null && !new[] { "http", "https", "tel", "mailto" }.Contains(intent.Data?.Scheme))
+            {
+                throw new ActivityNotFoundException();
+            }
+            return type;
+        }
+
+        /// <summary>Starts the activity that the intent resolves to; any other intent goes to another app.</summary>
+        internal void Launch(Intent intent, Activity from, int requestCode)
+        {
+            Type type = Resolve(intent);
             if (type == null)
             {
                 chooser = (from, requestCode);
@@ -338,6 +360,44 @@ namespace StandIn
                 Current.Show("upload " + (value is Android.Net.Uri[] uris ? string.Join(" ", uris.Select(u => u.ToString())) : "none"));
 
             public void Invoke(string origin, bool allow, bool retain) => Current.Show($"geolocation {origin} {(allow ? "allowed" : "refused")}");
+        }
+
+        // Listens to System.Net.Http for the whole process; the requests count on the current device.
+        static readonly Network network = new Network();
+
+        class Network : EventListener
+        {
+            protected override void OnEventSourceCreated(EventSource source)
+            {
+                if (source.Name == "System.Net.Http")
+                {
+                    EnableEvents(source, EventLevel.Informational);
+                }
+            }
+
+            protected override void OnEventWritten(EventWrittenEventArgs e)
+            {
+                Device device = Current;
+                if (e.EventName == "RequestStart")
+                {
+                    Interlocked.Increment(ref device.requests);
+                }
+                else if (e.EventName == "RequestStop")
+                {
+                    int item = Volatile.Read(ref device.finished);
+                    bool blocked = device.working && device.uiThread != Thread.CurrentThread
+                        && !SpinWait.SpinUntil(() => Volatile.Read(ref device.finished) != item, 5000);
+                    device.Post(() =>
+                    {
+                        Interlocked.Decrement(ref device.requests);
+                        device.answered = true;
+                        if (blocked)
+                        {
+                            device.Show("anr the UI thread waited for the network");
+                        }
+                    });
+                }
+            }
         }
 
         class UiContext : SynchronizationContext

@@ -36,6 +36,7 @@ namespace Valledex.Tests
             Assert.Contains("outside VIEW https://x.example/b?externalcontent=y", screen);
             Assert.Contains($"webview WebView {Portal}/members/default.aspx visible", screen);
             Assert.Contains("outside VIEW tel:5551234", Run("link tel:5551234"));
+            Assert.Contains($"webview WebView {Portal}/members/autologin.aspx?token=abc visible", Run("link foo://bar"));
             Assert.Contains($"webview WebView {Tracker} visible", Run("link https://user.humanapi.co/x/close"));
             Assert.Contains("webview WebView https://a.example/sso?provider_id=55dcac1ba2a64df204e3d5a0 visible", Run("link https://a.example/sso?provider_id=55dcac1ba2a64df204e3d5a0"));
             Run("link https://b.example/page");
@@ -104,7 +105,9 @@ namespace Valledex.Tests
             Assert.Contains($"geolocation {Portal} allowed", Run("geo " + Portal));
 
             Deeplink(flags: new[] { "--deny", "android.permission.ACCESS_FINE_LOCATION" });
-            Assert.Contains("asks android.permission.ACCESS_FINE_LOCATION", Run("geo " + Portal));
+            string screen = Run("geo " + Portal);
+            Assert.Contains("asks android.permission.ACCESS_FINE_LOCATION", screen);
+            Assert.Contains($"geolocation {Portal} refused", screen);
             Assert.Contains($"geolocation {Portal} refused", Run("geo " + Portal));
         }
     }

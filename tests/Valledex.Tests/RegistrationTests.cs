@@ -18,10 +18,10 @@ namespace Valledex.Tests
         {
             Boot("--string", "API_ENVIRONMENT=dev").Start();
             Assert.Contains("\"Register\" disabled", Run("type g_code   "));
-            Assert.DoesNotContain("\"Register\" disabled", Run("type g_code ACME"));
+            Assert.DoesNotContain("\"Register\" disabled", Run("type g_code AC#ME "));
             string screen = Run("tap buttonRegister");
             Assert.Contains("toast Loading...", screen);
-            Assert.Contains("webview WebView https://wwwdev.syrotro.example/accounts/ACME/register?device=1 visible", screen);
+            Assert.Contains("webview WebView https://wwwdev.syrotro.example/accounts/AC%23ME/register?device=1 visible", screen);
             Assert.Contains("homeImageView Button \"Home\" gray disabled", screen);
             Assert.Contains("logoutImageView Button \"Exit\"", screen);
             Assert.StartsWith("== RegisterActivity", Run("tap logoutImageView"));

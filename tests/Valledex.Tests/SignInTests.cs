@@ -13,6 +13,7 @@ namespace Valledex.Tests
             Assert.Contains("homeImageView Button \"Home\"\n", screen);
             Assert.Contains("badgeNotification TextView \"3\"\n", screen);
             Assert.Contains("badgeMessage TextView \"0\" gone", screen);
+            Assert.DoesNotContain("\nanr ", screen);
 
             Boot().Start();
             Run("tap buttonDriverLogin");
@@ -20,6 +21,7 @@ namespace Valledex.Tests
             Assert.Contains("/members/autologin.aspx?token=", screen);
             Assert.Contains("homeImageView Button \"Home\" gray disabled", screen);
             Assert.Contains("logoutImageView Button \"Exit\"", screen);
+            Assert.Contains("badgeNotification TextView \"3\" gone", screen);
         }
 
         [Theory]
@@ -64,7 +66,7 @@ namespace Valledex.Tests
                 MainActivity.AccessToken = "expired";
                 string screen = Run("tap " + button);
                 Assert.Contains($"webview WebView {Portal}{path} visible", screen);
-                Assert.Contains("badgeNotification TextView \"\"\n", screen);
+                Assert.Contains("badgeNotification TextView \"\" gone", screen);
             }
         }
 
