@@ -185,12 +185,12 @@ namespace Valledex
                 }
             }
 
-            void alertmsg(string xMsg)
+            void alertmsg(string message)
             {
                 var builder = new AlertDialog.Builder(context);
                 var alert = builder.Create();
                 alert.SetTitle("Permission error");
-                alert.SetMessage(xMsg);
+                alert.SetMessage(message);
                 alert.SetButton("OK", (c, ev) =>
                 {
                     var intent = new Intent(context, typeof(LoginActivity));

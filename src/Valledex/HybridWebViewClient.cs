@@ -32,14 +32,14 @@ namespace Valledex
 			if (!Connectivity.IsConnected(context))
 			{
 				AlertDialog.Builder builder = new AlertDialog.Builder(context);
-				AlertDialog alert1 = builder.Create();
-				alert1.SetTitle("Error");
-				alert1.SetMessage("Server is not reachable! Please check your internet connection.");
-				alert1.SetButton("OK", (c, ev) =>
+				AlertDialog alert = builder.Create();
+				alert.SetTitle("Error");
+				alert.SetMessage("Server is not reachable! Please check your internet connection.");
+				alert.SetButton("OK", (c, ev) =>
 				{
-					alert1.Hide();
+					alert.Hide();
 				});
-				alert1.Show();
+				alert.Show();
 			}
 			else
 			{
@@ -125,15 +125,15 @@ namespace Valledex
 				webView.StopLoading();
 
 				AlertDialog.Builder builder = new AlertDialog.Builder(context);
-				AlertDialog alert1 = builder.Create();
-				alert1.SetTitle("Invalid Code");
-				alert1.SetMessage("Check you registration code or contact your service team.");
-				alert1.SetButton("OK", (c, ev) =>
+				AlertDialog alert = builder.Create();
+				alert.SetTitle("Invalid Code");
+				alert.SetMessage("Check you registration code or contact your service team.");
+				alert.SetButton("OK", (c, ev) =>
 				{
 					Intent intent = new Intent(context, typeof(RegisterActivity));
 					context.StartActivity(intent);
 				});
-				alert1.Show();
+				alert.Show();
 
 				return false;
 			}

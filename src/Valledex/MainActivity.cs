@@ -48,7 +48,7 @@ namespace Valledex
         private static int FILECHOOSER_RESULTCODE = 1;
         private bool registered;
         public IValueCallback mUploadMessage;
-        private FileChooserWebChromeClient fcwcc;
+        private FileChooserWebChromeClient fileChooserClient;
         public static string AutologinUrl = string.Empty;
         public static string ErrMsgTitleLogin= string.Empty;
         public static string ErrMsgLogin = string.Empty;
@@ -310,8 +310,8 @@ namespace Valledex
                     alert.SetButton("OK", (c, ev) =>
                     {
                         LoginActivity.loginViewMode = "";
-                        Intent inro = new Intent(this, typeof(LoginActivity));
-                        StartActivity(inro);
+                        Intent intentToLogin = new Intent(this, typeof(LoginActivity));
+                        StartActivity(intentToLogin);
                     });
                     alert.Show();
                     return;
@@ -326,8 +326,8 @@ namespace Valledex
                     alert.SetButton("OK", (c, ev) =>
                     {
                         LoginActivity.loginViewMode = "";
-                        Intent inro = new Intent(this, typeof(LoginActivity));
-                        StartActivity(inro);
+                        Intent intentToLogin = new Intent(this, typeof(LoginActivity));
+                        StartActivity(intentToLogin);
                     });
                     alert.Show();
                     return;
@@ -342,8 +342,8 @@ namespace Valledex
                     alert.SetButton("OK", (c, ev) =>
                     {
                         LoginActivity.loginViewMode = "";
-                        Intent inro = new Intent(this, typeof(LoginActivity));
-                        StartActivity(inro);
+                        Intent intentToLogin = new Intent(this, typeof(LoginActivity));
+                        StartActivity(intentToLogin);
                     });
                     alert.Show();
                     return;
@@ -357,8 +357,8 @@ namespace Valledex
                     alert.SetButton("OK", (c, ev) =>
                     {
                         LoginActivity.loginViewMode = "";
-                        Intent inro = new Intent(this, typeof(LoginActivity));
-                        StartActivity(inro);
+                        Intent intentToLogin = new Intent(this, typeof(LoginActivity));
+                        StartActivity(intentToLogin);
                     });
                     alert.Show();
                     return;
@@ -373,16 +373,16 @@ namespace Valledex
 
             // Only one upload is tracked at a time; the callback is kept until OnActivityResult
             // hands it the chosen image.
-            fcwcc = new FileChooserWebChromeClient((uploadMsg, acceptType, capture) =>
+            fileChooserClient = new FileChooserWebChromeClient((uploadMsg, acceptType, capture) =>
             {
                 mUploadMessage = uploadMsg;
-                Intent stimageIntent = new Intent(Android.Content.Intent.ActionGetContent);
-                stimageIntent.AddCategory(Android.Content.Intent.CategoryOpenable);
-                stimageIntent.SetType("image/*");
-                StartActivityForResult(Android.Content.Intent.CreateChooser(stimageIntent, "File Chooser"), FILECHOOSER_RESULTCODE);
+                Intent imageIntent = new Intent(Android.Content.Intent.ActionGetContent);
+                imageIntent.AddCategory(Android.Content.Intent.CategoryOpenable);
+                imageIntent.SetType("image/*");
+                StartActivityForResult(Android.Content.Intent.CreateChooser(imageIntent, "File Chooser"), FILECHOOSER_RESULTCODE);
             }, this);
 
-            webview.SetWebChromeClient(fcwcc);
+            webview.SetWebChromeClient(fileChooserClient);
             webview.LoadUrl(AutologinUrl);
 
             var homeBtn = FindViewById<Button>(Resource.Id.homeImageView);
@@ -479,13 +479,13 @@ namespace Valledex
             TextView badgeMessage = FindViewById<TextView>(Resource.Id.badgeMessage);
 
             //get unread message ctn
-            var unreadMsgRequset = await GetNotificationSummary(AccessToken, LoginActivity.endpoint_notification);
+            var unreadCounts = await GetNotificationSummary(AccessToken, LoginActivity.endpoint_notification);
             bool barEnabled = FindViewById<Button>(Resource.Id.homeImageView).Enabled;
-            badgeNotification.Text = unreadMsgRequset.Item1;
+            badgeNotification.Text = unreadCounts.Item1;
             if (barEnabled && badgeNotification.Text != "0" && badgeNotification.Text != "") { badgeNotification.Visibility = Android.Views.ViewStates.Visible; }
             else { badgeNotification.Visibility = Android.Views.ViewStates.Gone; }
 
-            badgeMessage.Text = unreadMsgRequset.Item2;
+            badgeMessage.Text = unreadCounts.Item2;
             if (barEnabled && badgeMessage.Text != "0" && badgeMessage.Text != "") { badgeMessage.Visibility = Android.Views.ViewStates.Visible; }
             else { badgeMessage.Visibility = Android.Views.ViewStates.Gone; }
         }
@@ -568,9 +568,9 @@ namespace Valledex
             base.OnRequestPermissionsResult(requestCode, permissions, grantResults);
             // A page that asked for the location before fine location was granted gets its answer now.
             int fineLocation = Array.IndexOf(permissions, Manifest.Permission.AccessFineLocation);
-            if (fineLocation >= 0 && fcwcc != null)
+            if (fineLocation >= 0 && fileChooserClient != null)
             {
-                fcwcc.OnLocationPermissionResult(grantResults[fineLocation] == Permission.Granted);
+                fileChooserClient.OnLocationPermissionResult(grantResults[fineLocation] == Permission.Granted);
             }
         }
 
