@@ -49,16 +49,15 @@ namespace Valledex
 			{
 				callback(uploadMsg, null, null);
 			}
-			catch (Exception ex)
+			catch (Exception)
 			{
 			}
 
-			var result = true;
 			GC.KeepAlive(webView);
 			GC.KeepAlive(uploadMsg);
 			GC.KeepAlive(fileChooserParams);
 
-			return result;
+			return true;
 		}
 
 		public override void OnGeolocationPermissionsShowPrompt(string origin, GeolocationPermissions.ICallback callback)

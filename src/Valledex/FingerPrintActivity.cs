@@ -104,10 +104,9 @@ namespace Valledex
             }
             else
             {
-                string Err = canScanMsg;
                 // The dialog's OK opens LoginActivity, so any reason fingerprint cannot be used
                 // falls back to normal sign-in.
-                msgbox(Err);
+                msgbox(canScanMsg);
             }
 
 
@@ -180,8 +179,7 @@ namespace Valledex
                 }
                 else
                 {
-                    string result22 = "result.CryptoObject.Cipher == null.";
-                    alertmsg(result22);
+                    alertmsg("result.CryptoObject.Cipher == null.");
                 }
             }
 
@@ -204,8 +202,7 @@ namespace Valledex
             /// </summary>
             public override void OnAuthenticationError(int errMsgId, Java.Lang.ICharSequence errString)
             {
-                string result = "OnAuthenticationError : user canceled the finger scan";
-                alertmsg(result);
+                alertmsg("OnAuthenticationError : user canceled the finger scan");
             }
 
             /// <summary>
@@ -214,8 +211,7 @@ namespace Valledex
             /// </summary>
             public override void OnAuthenticationFailed()
             {
-                string result = "OnAuthenticationFailed : fingerprint was not recognized.";
-                alertmsg(result);
+                alertmsg("OnAuthenticationFailed : fingerprint was not recognized.");
             }
 
             /// <summary>
@@ -224,8 +220,7 @@ namespace Valledex
             /// </summary>
             public override void OnAuthenticationHelp(int helpMsgId, Java.Lang.ICharSequence helpString)
             {
-                string result = "OnAuthenticationHelp : scan failed.";
-                alertmsg(result);
+                alertmsg("OnAuthenticationHelp : scan failed.");
             }
 
             private static readonly byte[] SECRET_BYTES = { 1, 2, 3, 4, 5, 6, 7, 8, 9 };

@@ -170,9 +170,8 @@ namespace Valledex
 				{
 					context.StartActivity(intent);
 				}
-				catch (ActivityNotFoundException exc)
+				catch (ActivityNotFoundException)
 				{
-					var toast = exc.Message;
 				}
 
 				return false;

@@ -112,7 +112,7 @@ namespace Valledex
                     MainActivity.AutologinUrl = (error == "invalid_grant" || error == "MobileLogInNotAllowed" || error == "2FAViewRequired") ? error : "LoginError";
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 // No answer, or one that is not JSON.
                 MainActivity.AutologinUrl = "LoginError";

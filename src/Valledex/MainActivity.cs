@@ -246,7 +246,6 @@ namespace Valledex
             ISharedPreferences preference = PreferenceManager.GetDefaultSharedPreferences(this);
             registered = preference.GetBoolean("betterlives_registered", false);
             Intent intent = Intent;
-            string action = intent.Action;
             var url = intent.Data;
             // Links that are not https or not on a portal host are dropped before any of them
             // could become the page the WebView opens.
@@ -497,15 +496,12 @@ namespace Valledex
             using var client = new System.Net.Http.HttpClient();
             client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", token);
             using var request = new System.Net.Http.HttpRequestMessage(System.Net.Http.HttpMethod.Get, url);            
-            var content = new System.Net.Http.StringContent("", System.Text.Encoding.UTF8, "application/json");
-            request.Content = content;
+            request.Content = new System.Net.Http.StringContent("", System.Text.Encoding.UTF8, "application/json");
             using var response = await client.SendAsync(request);
             // Only status 200 is parsed; any other status gives two empty strings.
             if (response.StatusCode.ToString() == "OK")
             {
                 IDictionary<string, string> result = JsonConvert.DeserializeObject<IDictionary<string, string>>(await response.Content.ReadAsStringAsync());
-                string newNotificationCount = result["newNotificationsCount"];
-                string unReadMessagesCount = result["newMessagesCount"];
                 return new Tuple<string, string>(result["newNotificationsCount"], result["newMessagesCount"]);
             }
             else return new Tuple<string, string>("","");
@@ -554,7 +550,6 @@ namespace Valledex
             {
                 if (null == mUploadMessage)
                     return;
-                Java.Lang.Object result = intent == null || resultCode != Result.Ok ? null : intent.Data;
                 // ParseResult returns null for a cancel or empty result; the WebView still has to
                 // get a value, or later file choosers stop working.
                 mUploadMessage.OnReceiveValue(WebChromeClient.FileChooserParams.ParseResult(Convert.ToInt32(resultCode), intent));
@@ -604,8 +599,7 @@ namespace Valledex
                 // it was.
                 if (task.IsComplete && task.IsSuccessful)
                 {
-                    string result = task.Result.ToString();
-                    LoginActivity.DeviceToken = result;
+                    LoginActivity.DeviceToken = task.Result.ToString();
                 }
             }
         }
