@@ -228,7 +228,7 @@ namespace Valledex
             webview = FindViewById<WebView>(Resource.Id.webview);
             webview.VerticalScrollBarEnabled = false;
             webview.HorizontalScrollBarEnabled = false;
-            webview.Download += MWebview_Download;
+            webview.Download += Webview_Download;
             webview.Settings.JavaScriptEnabled = true;
             webview.Settings.SetGeolocationEnabled(true);
             webview.Settings.SetGeolocationDatabasePath(webview.Context.FilesDir.Path);
@@ -508,7 +508,7 @@ namespace Valledex
         }
 
 
-        private void MWebview_Download(object sender, DownloadEventArgs e)
+        private void Webview_Download(object sender, DownloadEventArgs e)
         {
             string url = e.Url;            
             // A "wwww" host typo is fixed before both the request and the cookie lookup so the
